@@ -69,7 +69,7 @@ namespace DalneTec
 				}
 			}
 			// For example, 450 of 500 units gives 0.9, which is shown in the UI and returned.
-			double batteryCharge = electricity / maxElectricity;
+			double batteryCharge = maxElectricity > 0 ? electricity / maxElectricity : 0;
 			batteryRatio = Convert.ToSingle (batteryCharge);
 			return batteryRatio;
 		}

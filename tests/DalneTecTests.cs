@@ -4,7 +4,7 @@ namespace DalneTec.Tests
 {
 	public class DalneTecTests
 	{
-		// Joins the module and its engine on a part of a vessel, as the game does.
+		// Joins module, engine, part and vessel as the game does.
 		static DalneTec Build(ModuleEngines engine, params Part[] others)
 		{
 			Vessel vessel = new Vessel ();
@@ -64,10 +64,11 @@ namespace DalneTec.Tests
 		[Theory]
 		[InlineData (0f, 500, 0.01f)]
 		[InlineData (1f, 0, 1f)]
-		public void AutoThrottleStaysWithinFloorAndFull(float lastRatio, double charge, float expected)
+		[InlineData (1f, 0, 1f, "LiquidFuel")]
+		public void AutoThrottleStaysWithinFloorAndFull(float lastRatio, double charge, float expected, string resourceName = "ElectricCharge")
 		{
 			ModuleEngines engine = new ModuleEngines ();
-			DalneTec module = Build (engine, Holding (charge));
+			DalneTec module = Build (engine, Holding (charge, resourceName));
 			module.lastRatio = lastRatio;
 			module.FixedUpdate ();
 			Assert.Equal (expected, engine.currentThrottle, 5);
