@@ -51,7 +51,7 @@ namespace DalneTec
 		public void Start()
 		{
 			// FixedUpdate reads this engine's ignition state and writes its throttle.
-			myEngine = base.part.Modules.OfType<ModuleEngines>().FirstOrDefault();
+			myEngine = part.Modules.OfType<ModuleEngines>().FirstOrDefault();
 		}
 
 		float GetBattery()
