@@ -69,8 +69,7 @@ namespace DalneTec
 				}
 			}
 			// For example, 450 of 500 units gives 0.9, which is shown in the UI and returned.
-			double batteryCharge = maxElectricity > 0 ? electricity / maxElectricity : 0;
-			batteryRatio = Convert.ToSingle (batteryCharge);
+			batteryRatio = Convert.ToSingle (maxElectricity > 0 ? electricity / maxElectricity : 0);
 			return batteryRatio;
 		}
 
@@ -92,8 +91,7 @@ namespace DalneTec
 					// so this step adds 0.006 in total.
 					ratioAdjustment = Mathf.Clamp ((targetBatteryRatio / 100) - batteryRatio, -0.001f, 0.001f);
 					// The 0.01 floor keeps auto mode from ever setting the throttle to zero.
-					float newThrottle = Mathf.Clamp ((autoThrottleSetting + ratioAdjustment + usageAdjustment), 0.01f, 1f);
-					autoThrottleSetting = newThrottle;
+					autoThrottleSetting = Mathf.Clamp (autoThrottleSetting + ratioAdjustment + usageAdjustment, 0.01f, 1f);
 					myEngine.currentThrottle = autoThrottleSetting;
 					lastRatio = batteryRatio;
 				}
